@@ -40,7 +40,7 @@ namespace QualaVel
         public int AnnouncementFontSize = 28;
 
         // =========================
-        // Carga y guarda el fila-ini
+        // Carga y guarda el fila.ini
         // =========================
         public static AppConfig LoadOrCreate()
         {
@@ -203,8 +203,8 @@ namespace QualaVel
                 var line = (lines[i] ?? "").Trim();
                 if (line.Length == 0) continue;
 
-                // The separator only goes between non-empty lines. For example, "A\n\nB " gives "A
-                // •   B", and blank or whitespace-only text gives "".
+                // The separator only goes between non-empty lines. For example, "A\n\nB " gives
+                // "A   •   B", and blank or whitespace-only text gives "".
                 if (sb.Length > 0)
                     sb.Append("   •   ");
 
@@ -217,7 +217,7 @@ namespace QualaVel
 
         public Color GetThemeColor()
         {
-            // Parsear the theme color (R,G,B) a un objeto Color.
+            // Parsea el color del tema (R,G,B) a un objeto Color.
             try
             {
                 var raw = (ThemeColor ?? "").Trim();
